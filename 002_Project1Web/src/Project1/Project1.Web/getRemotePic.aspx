@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="getRemotePic.aspx.cs" Inherits="SilverlightApplication2.Web.getRemotePic" %>
