@@ -92,7 +92,7 @@ class PicasaServer
         return Directory.GetDirectories(folder).OrderBy(name => name, StringComparer.Ordinal);
     }
 
-    // The photos of the albums whose title holds q, when there is one.
+    // The photos of the albums, only those whose title holds q when there is one.
     static IEnumerable<XElement> Photos(IEnumerable<string> albums, string q)
     {
         return albums.SelectMany(album => Directory.GetFiles(album, "*.jpg").OrderBy(name => name, StringComparer.Ordinal))
