@@ -97,16 +97,20 @@ public class WebJobsTests : IClassFixture<WebPart>
             Photos("search.aspx?q=demo&n=20").Select(photo => Path.GetFileNameWithoutExtension(photo)));
     }
 
+    // Three times: the page must give back its connection to the photo service, of which Mono keeps two per host.
     [Fact]
     public async Task RemotePictureIsServedAsJpeg()
     {
-        HttpResponseMessage response = await web.Client.GetAsync("getRemotePic.aspx?url=" + Uri.EscapeDataString(Pictures + "144/demo/Travel/beach.jpg"));
-        byte[] jpeg = await response.Content.ReadAsByteArrayAsync();
-        ImageResult picture = ImageResult.FromMemory(jpeg);
+        for (int call = 0; call < 3; call++)
+        {
+            HttpResponseMessage response = await web.Client.GetAsync("getRemotePic.aspx?url=" + Uri.EscapeDataString(Pictures + "144/demo/Travel/beach.jpg"));
+            byte[] jpeg = await response.Content.ReadAsByteArrayAsync();
+            ImageResult picture = ImageResult.FromMemory(jpeg);
 
-        Assert.Equal("image/jpeg", response.Content.Headers.ContentType.MediaType);
-        Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg.Take(2));
-        Assert.Equal((144, 72), (picture.Width, picture.Height));
+            Assert.Equal("image/jpeg", response.Content.Headers.ContentType.MediaType);
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg.Take(2));
+            Assert.Equal((144, 72), (picture.Width, picture.Height));
+        }
         Assert.Equal("", web.Get("getRemotePic.aspx"));
     }
 

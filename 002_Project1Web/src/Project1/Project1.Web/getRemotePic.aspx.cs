@@ -32,6 +32,7 @@ namespace SilverlightApplication2.Web
             Response.ClearContent();
             Response.ContentType = "image/jpeg";
             Response.BinaryWrite(ms.ToArray());
+            response.Close();
         }
     }
 }
