@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -15,6 +16,7 @@ public sealed class WebPart : IDisposable
 {
     public readonly HttpClient Client = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:8088/") };
     private readonly Process start;
+    private readonly string store = Directory.CreateTempSubdirectory().FullName;
 
     public WebPart()
     {
@@ -23,7 +25,10 @@ public sealed class WebPart : IDisposable
         {
             root = Path.GetDirectoryName(root);
         }
-        start = Process.Start("bash", Path.Combine(root, "002_Project1Web", "start"));
+        // The sample store, and a user whose album title holds an ampersand.
+        Directory.CreateSymbolicLink(Path.Combine(store, "demo"), Path.Combine(root, "stubs", "PicasaServer", "photos", "demo"));
+        Directory.CreateDirectory(Path.Combine(store, "friends", "Tom & Jerry"));
+        start = Process.Start("bash", Path.Combine(root, "002_Project1Web", "start") + " " + store);
         for (int second = 0; ; second++)
         {
             try
@@ -46,6 +51,7 @@ public sealed class WebPart : IDisposable
     public void Dispose()
     {
         start.Kill(true);
+        Directory.Delete(store, true);
     }
 }
 
@@ -81,6 +87,7 @@ public class WebJobsTests : IClassFixture<WebPart>
         XElement root = XDocument.Parse(web.Get("search.aspx?t=album&q=demo")).Root;
 
         Assert.Equal(new[] { "Pets/Pets", "Travel/Travel" }, root.Elements("album").Select(album => album.Attribute("AlbumTitle").Value + "/" + album.Attribute("Id").Value));
+        Assert.Equal("Tom & Jerry", XDocument.Parse(web.Get("search.aspx?t=album&q=friends")).Root.Element("album").Attribute("AlbumTitle").Value);
     }
 
     [Fact]
@@ -97,10 +104,15 @@ public class WebJobsTests : IClassFixture<WebPart>
             Photos("search.aspx?q=demo&n=20").Select(photo => Path.GetFileNameWithoutExtension(photo)));
     }
 
-    // Three times: the page must give back its connection to the photo service, of which Mono keeps two per host.
+    // Three times, after three answers that are no picture: the page must give back its connection to the photo service,
+    // of which Mono keeps two per host.
     [Fact]
     public async Task RemotePictureIsServedAsJpeg()
     {
+        for (int call = 0; call < 3; call++)
+        {
+            Assert.Equal(HttpStatusCode.InternalServerError, (await web.Client.GetAsync("getRemotePic.aspx?url=" + Uri.EscapeDataString("http://127.0.0.1:8090/data/feed/api/user/demo?kind=album"))).StatusCode);
+        }
         for (int call = 0; call < 3; call++)
         {
             HttpResponseMessage response = await web.Client.GetAsync("getRemotePic.aspx?url=" + Uri.EscapeDataString(Pictures + "144/demo/Travel/beach.jpg"));
@@ -112,6 +124,7 @@ public class WebJobsTests : IClassFixture<WebPart>
             Assert.Equal((144, 72), (picture.Width, picture.Height));
         }
         Assert.Equal("", web.Get("getRemotePic.aspx"));
+        Assert.Equal(HttpStatusCode.Forbidden, (await web.Client.GetAsync("getRemotePic.aspx?url=" + Uri.EscapeDataString("http://localhost:8090/pic/144/demo/Travel/beach.jpg"))).StatusCode);
     }
 
     [Fact]

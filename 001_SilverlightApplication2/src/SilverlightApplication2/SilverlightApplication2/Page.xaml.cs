@@ -70,6 +70,11 @@ namespace SilverlightApplication2
 
         void clientData_DownloadStringCompleted(object sender,DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                trace("获取相册失败");
+                return;
+            }
             XmlReader reader = XmlReader.Create(new StringReader(e.Result));
             XDocument xml = XDocument.Load(reader);
             listAlbum = (from query in xml.Descendants("album")
@@ -93,7 +98,7 @@ namespace SilverlightApplication2
             if (cbAlbum.SelectedItem != null)
             {
                 WebClient client = new WebClient();
-                client.DownloadStringAsync(new Uri(HtmlPage.Document.DocumentUri, "search.aspx?id=" + (cbAlbum.SelectedItem as Album).Id + "&q=" + txtGoogle.Text + "&n=" + txtNum.Text));
+                client.DownloadStringAsync(new Uri(HtmlPage.Document.DocumentUri, "search.aspx?id=" + Uri.EscapeDataString((cbAlbum.SelectedItem as Album).Id) + "&q=" + txtGoogle.Text + "&n=" + txtNum.Text));
                 client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(client_DownloadStringCompleted);
                 trace("开始搜索");
             }
@@ -105,6 +110,11 @@ namespace SilverlightApplication2
 
         void client_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {           
+            if (e.Error != null)
+            {
+                trace("搜索失败");
+                return;
+            }
             XmlReader reader = XmlReader.Create(new StringReader(e.Result));
             XDocument xml = XDocument.Load(reader);
             //取出url标签的值   

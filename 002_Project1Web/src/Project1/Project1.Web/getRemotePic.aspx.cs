@@ -21,18 +21,25 @@ namespace SilverlightApplication2.Web
 
         public void getPic(string url)
         {
+            // only the photo service's picture hosts (Web.config's pictureHosts), not any address a caller names
+            if (!System.Web.Configuration.WebConfigurationManager.AppSettings["pictureHosts"].Split(',').Contains(new Uri(url).GetLeftPart(UriPartial.Authority)))
+            {
+                Response.StatusCode = 403;
+                return;
+            }
             System.Net.WebRequest request = System.Net.WebRequest.Create(url);
-            System.Net.WebResponse response = request.GetResponse();
-            System.IO.Stream responseStream = response.GetResponseStream();
-            // drawing
-            System.Drawing.Image newImage = System.Drawing.Image.FromStream(responseStream);
+            using (System.Net.WebResponse response = request.GetResponse())
+            {
+                System.IO.Stream responseStream = response.GetResponseStream();
+                // drawing
+                System.Drawing.Image newImage = System.Drawing.Image.FromStream(responseStream);
 
-            System.IO.MemoryStream ms = new System.IO.MemoryStream();
-            newImage.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
-            Response.ClearContent();
-            Response.ContentType = "image/jpeg";
-            Response.BinaryWrite(ms.ToArray());
-            response.Close();
+                System.IO.MemoryStream ms = new System.IO.MemoryStream();
+                newImage.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                Response.ClearContent();
+                Response.ContentType = "image/jpeg";
+                Response.BinaryWrite(ms.ToArray());
+            }
         }
     }
 }

@@ -179,7 +179,7 @@ namespace SilverlightApplication2.Web
                 {
                     AlbumAccessor album = new AlbumAccessor(entry);
 
-                    stringBuilder.Append(string.Format(this.template_album, album.AlbumTitle, album.Id));
+                    stringBuilder.Append(string.Format(this.template_album, System.Security.SecurityElement.Escape(album.AlbumTitle), System.Security.SecurityElement.Escape(album.Id)));
                 }
             }
             catch
