@@ -24,7 +24,7 @@ namespace SilverlightApplication2.Web
             PicasaFeed feed = service.Query(query);
             foreach (PicasaEntry entry in feed.Entries)
             {
-                MediaThumbnail mt = entry.Media.Thumbnails[1] as MediaThumbnail;
+                MediaThumbnail mt = entry.Media.Thumbnails[1];
                 Response.Write(mt.Url);
             }
         }
