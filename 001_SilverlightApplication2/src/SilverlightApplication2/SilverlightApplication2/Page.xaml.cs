@@ -40,7 +40,7 @@ namespace SilverlightApplication2
 
             this.Loaded += new RoutedEventHandler(Page_Loaded);
 
-            btnSHUFFE.Click += new RoutedEventHandler(btnSHUFFE_Click);
+            btnShuffle.Click += new RoutedEventHandler(btnShuffle_Click);
 
             btnClearAll.Click +=new RoutedEventHandler(btnClearAll_Click);
 
@@ -192,7 +192,7 @@ namespace SilverlightApplication2
             trace("清除完毕");
         }
 
-        void btnSHUFFE_Click(object sender, RoutedEventArgs e)
+        void btnShuffle_Click(object sender, RoutedEventArgs e)
         {
             this.xScatterView.ShuffeView();
             trace("随即完毕");
