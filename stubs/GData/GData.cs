@@ -1,6 +1,6 @@
 // Stand-in for the Google.GData client library (Picasa Web Albums Data API), which no registry serves here.
-// Only what the web part calls: a query is sent as an HTTP GET and its Atom answer is read
-// (../shared/picasa-feeds.md); an HTTP error comes back as the WebException of GetResponse.
+// Only what the web part calls: a query is sent as an HTTP GET and its Atom answer is read;
+// an HTTP error comes back as the WebException of GetResponse.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Stand-in for the Picasa Web Albums service, which can no longer be had. It serves the feeds of
-// ../shared/picasa-feeds.md, and the pictures they name, from a folder of photos USER/ALBUM/FILE.jpg.
+// its Data API, and the pictures they name, from a folder of photos USER/ALBUM/FILE.jpg.
 // Usage: mono PicasaServer.exe PORT FOLDER  (listens on http://127.0.0.1:PORT/)
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The web part's jobs (W1-W6 of ../shared/jobs.md), through its pages as 002_Project1Web/start serves them
+// The web part's jobs, through its pages as 002_Project1Web/start serves them
 // with the sample store of stubs/PicasaServer, beside a user whose album title holds an ampersand.
 using System;
 using System.Diagnostics;
