@@ -21,7 +21,7 @@ namespace SilverlightApplication2
 {
     public partial class Page : UserControl
     {
-        private int i = 0;
+        private int addIndex = 0;
         private DispatcherTimer _AddTimer;
         private WebClient client;
 
@@ -137,7 +137,7 @@ namespace SilverlightApplication2
 
                 items.Add(thumbnail);
             }
-            i = 0;
+            addIndex = 0;
 
             if (items.Count > 0)
             {
@@ -167,17 +167,17 @@ namespace SilverlightApplication2
 
             for (int n = 1; n < 21; n++)
             {
-                StreamResourceInfo s= Application.GetResourceStream(new Uri("SilverlightApplication2;component/img/" + n + ".jpg", UriKind.Relative));
-                BitmapImage m = new BitmapImage();
-                m.SetSource(s.Stream);
+                StreamResourceInfo resource = Application.GetResourceStream(new Uri("SilverlightApplication2;component/img/" + n + ".jpg", UriKind.Relative));
+                BitmapImage image = new BitmapImage();
+                image.SetSource(resource.Stream);
                 
                 Thumbnail thumbnail = new Thumbnail();
-                thumbnail.ThumbnailImage.Source = m;
+                thumbnail.ThumbnailImage.Source = image;
 
                 items.Add(thumbnail); 
             }
 
-            i = 0;
+            addIndex = 0;
 
             if (items.Count > 0)
             {
@@ -209,13 +209,13 @@ namespace SilverlightApplication2
         {
             Shadow shadow = new Shadow();
 
-            this.xScatterView.AddChild(items[i],shadow);
+            this.xScatterView.AddChild(items[addIndex],shadow);
             
-            i++;
+            addIndex++;
 
-            if (i > items.Count - 1)
+            if (addIndex > items.Count - 1)
             {
-                i = 0;
+                addIndex = 0;
                 _AddTimer.Stop();
                 trace("添加图片完毕");
             }
